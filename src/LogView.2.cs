@@ -39,11 +39,11 @@ namespace BelneVel.LogView
 		public static readonly int FilterAll = 7967;
 	}
 
-	public enum MP
+	public enum KeyCommands
 	{
-		Display							= 10,
-		PageDown						= 11,
-		PageUp							= 12,
+		Main							= 10,
+		PgDown							= 11,
+		PgUp							= 12,
 		Refresh							= 13,
 		NextTab							= 14,
 		ApplyFilter						= 15,
@@ -292,6 +292,10 @@ namespace BelneVel.LogView
 		OkLogExport,
 		StartLogExport,
 		NoPrinterDevice	
+	}
+
+	public enum LogMessages
+	{
 	}
 
 	/// <summary>

@@ -523,7 +523,7 @@ namespace BelneVel.LogView
 			}
 			catch (Exception e)
 			{
-				MessageHelper.SendInfo(Messages.InternalError, new string[1] {e.Message});
+				MessageHelper.SendInfo(Messages.ErrGettingItems, new string[1] {e.Message});
 			}
 		}
 
@@ -835,7 +835,7 @@ namespace BelneVel.LogView
 				exId.EndInvoke(async);
 				if (!print) 
 				{
-					MessageHelper.SendInfo(Messages.SuccessLogExport, new string[1] { this.exportFile });
+					MessageHelper.SendInfo(Messages.OkLogExport, new string[1] { this.exportFile });
 				}
 				else
 				{
