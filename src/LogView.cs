@@ -682,7 +682,7 @@ namespace BelneVel.LogView
 		{
 			// Values are taken from the panel only when it is shown. Otherwise the stored
 			// configuration is rewritten unchanged.
-			if (configPanel.Visible)
+			if (this.Controls.Contains(configPanel))
 			{
 				configPanel.GetConfiguration(ref this.applyFilterWhenExport, ref this.exportFile, ref this.stopReadingWhenOneBufferOverruns);
 				SaveConfiguration();
