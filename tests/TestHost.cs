@@ -183,6 +183,15 @@ namespace BelneVel.LogView.Tests
 			if (Form != null)
 			{
 				View.Cancel();
+				// A load, export or print still running on the thread pool may wait on Invoke; the
+				// form stays until it is done.
+				WaitFor(delegate
+				{
+					int workers, ports, maxWorkers, maxPorts;
+					ThreadPool.GetAvailableThreads(out workers, out ports);
+					ThreadPool.GetMaxThreads(out maxWorkers, out maxPorts);
+					return workers == maxWorkers;
+				}, "background work");
 				Form.Dispose();
 			}
 			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
