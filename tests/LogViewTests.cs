@@ -153,6 +153,14 @@ namespace BelneVel.LogView.Tests
 			host.View.Cancel();
 			Assert.IsNull(TestHost.GetValue("ExportFile"));
 			host.View.Show(new object[] { "20" });
+			// Up and Down cycle the focus through the panel's three inputs.
+			CheckBox overrun = host.Find<CheckBox>("checkBoxMessagesAfterBufferOverrun");
+			host.Key(Keys.Up, host.Find<CheckBox>("checkBoxApplyFilterWhenExport"));
+			Assert.IsTrue(overrun.Focused);
+			host.Key(Keys.Down, overrun);
+			Assert.IsTrue(host.Find<CheckBox>("checkBoxApplyFilterWhenExport").Focused);
+			host.Key(Keys.Down, host.Find<CheckBox>("checkBoxApplyFilterWhenExport"));
+			Assert.IsTrue(file.Focused);
 			file.Text = "/tmp/stored.txt";
 			host.Find<CheckBox>("checkBoxApplyFilterWhenExport").CheckState = CheckState.Unchecked;
 			host.View.Apply();

@@ -168,12 +168,13 @@ namespace BelneVel.LogView.Tests
 		}
 
 		/// <summary>A key press as the message loop delivers it: PreProcessMessage first, then the window itself.</summary>
-		internal void Key(Keys key)
+		internal void Key(Keys key, Control target = null)
 		{
-			Message msg = System.Windows.Forms.Message.Create(Grid.Handle, 0x100, (IntPtr)(int)key, IntPtr.Zero);
-			if (!Grid.PreProcessMessage(ref msg))
+			target = target ?? Grid;
+			Message msg = System.Windows.Forms.Message.Create(target.Handle, 0x100, (IntPtr)(int)key, IntPtr.Zero);
+			if (!target.PreProcessMessage(ref msg))
 			{
-				typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Grid, new object[] { msg });
+				typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(target, new object[] { msg });
 			}
 			Application.DoEvents();
 		}
