@@ -13,22 +13,8 @@ namespace BelneVel.LogView.Tests
 	/// One test a job of the log view, each driving LogView as the host joins it.
 	/// </summary>
 	[TestFixture]
-	public class LogViewTests
+	public class LogViewTests : HostFixture
 	{
-		TestHost host;
-
-		[SetUp]
-		public void SetUp()
-		{
-			host = new TestHost().WithSampleLog();
-		}
-
-		[TearDown]
-		public void TearDown()
-		{
-			host.Dispose();
-		}
-
 		#region Jobs
 
 		[Test]

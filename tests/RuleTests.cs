@@ -9,22 +9,8 @@ namespace BelneVel.LogView.Tests
 	/// The rules the jobs rest on, where a fault would go unseen by the job tests.
 	/// </summary>
 	[TestFixture]
-	public class RuleTests
+	public class RuleTests : HostFixture
 	{
-		TestHost host;
-
-		[SetUp]
-		public void SetUp()
-		{
-			host = new TestHost().WithSampleLog();
-		}
-
-		[TearDown]
-		public void TearDown()
-		{
-			host.Dispose();
-		}
-
 		#region Filter tree
 
 		[Test]

@@ -7,6 +7,7 @@ using BelneVel.KRCModel;
 using BelneVel.KrcEventLog;
 using BelneVel.PlugIn;
 using Microsoft.Win32;
+using NUnit.Framework;
 using Syncfusion.Windows.Forms.Grid;
 
 namespace BelneVel.LogView.Tests
@@ -197,6 +198,26 @@ namespace BelneVel.LogView.Tests
 			}
 			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
 			Directory.Delete(Dir, true);
+		}
+	}
+
+	/// <summary>
+	/// A fresh host with the sample log for every test.
+	/// </summary>
+	public abstract class HostFixture
+	{
+		internal TestHost host;
+
+		[SetUp]
+		public void SetUp()
+		{
+			host = new TestHost().WithSampleLog();
+		}
+
+		[TearDown]
+		public void TearDown()
+		{
+			host.Dispose();
 		}
 	}
 }
