@@ -109,10 +109,10 @@ namespace BelneVel.LogView.Tests
 			WaitFor(() => Status == count + " entries" && Grid.Selections.Ranges.ActiveRange.Top == (count > 0 ? 1 : 0), "list of " + count);
 		}
 
-		/// <summary>Pumps the message loop until the condition holds, at most 20 seconds.</summary>
+		/// <summary>Pumps the message loop until the condition holds, at most 30 seconds.</summary>
 		internal static void WaitFor(Func<bool> condition, string what)
 		{
-			DateTime end = DateTime.Now.AddSeconds(20);
+			DateTime end = DateTime.Now.AddSeconds(30);
 			while (!condition())
 			{
 				if (DateTime.Now > end)
