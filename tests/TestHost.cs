@@ -15,7 +15,7 @@ namespace BelneVel.LogView.Tests
 	/// <summary>
 	/// Joins LogView as the example host does: a model, a form, Connect, the language, Show. The
 	/// event log is a Mono local-file log in a temporary folder; the plug-in's registry key is
-	/// cleared first.
+	/// cleared first and again at the end.
 	/// </summary>
 	internal class TestHost : IDisposable
 	{
@@ -196,6 +196,7 @@ namespace BelneVel.LogView.Tests
 				}, "background work");
 				Form.Dispose();
 			}
+			Registry.LocalMachine.DeleteSubKeyTree(RegKey, false);
 			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
 			Directory.Delete(Dir, true);
 		}
