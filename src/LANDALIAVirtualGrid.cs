@@ -40,11 +40,13 @@ namespace BelneVel.LogView
 
 		public override bool PreProcessMessage(ref  Message msg) 
 		{ 
-			// WParam carries only the key code; modifiers come from Control.ModifierKeys.
+			// A key-down message's WParam carries only the key code; modifiers come from
+			// Control.ModifierKeys. A character message's WParam is a character ('$' has the code
+			// of Keys.Home), so it is no key here.
 			int			keyValue	= (int)msg.WParam;
 			Keys		modifierKeys = Control.ModifierKeys;
 
-			Keys		operationKeys = (Keys)keyValue;
+			Keys		operationKeys = msg.Msg == (int)Win32Messages.WM_KEYDOWN || msg.Msg == (int)Win32Messages.WM_SYSKEYDOWN ? (Keys)keyValue : Keys.None;
 			bool		control = (Control.ModifierKeys & Keys.Control) != 0;
 			bool		shift	= (Control.ModifierKeys & Keys.Shift  ) != 0;
 			bool		alt		= (Control.ModifierKeys & Keys.Alt    ) != 0;

@@ -54,6 +54,7 @@ namespace BelneVel.LogView
 	public enum Win32Messages
 	{
 		WM_KEYDOWN = 256,
+		WM_SYSKEYDOWN = 260,
 		EM_LINESCROLL = 182,
 		LVN_ODCACHEHINT = 4140
 	}

@@ -53,6 +53,9 @@ namespace BelneVel.LogView.Tests
 			host.Open(3);
 			host.Key(Keys.End);
 			Assert.AreEqual(3, host.Grid.Selections.Ranges.ActiveRange.Top);
+			// A typed '$' has the code of Home but is a character, not a key.
+			host.Key((Keys)'$', null, 0x102);
+			Assert.AreEqual(3, host.Grid.Selections.Ranges.ActiveRange.Top);
 			StringAssert.StartsWith("Robot started on X1", host.Details);
 			host.Key(Keys.Up);
 			StringAssert.StartsWith("Motor is hot", host.Details);

@@ -168,11 +168,11 @@ namespace BelneVel.LogView.Tests
 			return Message(key) != null;
 		}
 
-		/// <summary>A key press as the message loop delivers it: PreProcessMessage first, then the window itself.</summary>
-		internal void Key(Keys key, Control target = null)
+		/// <summary>A key press (or, with message 0x102, a typed character) as the message loop delivers it: PreProcessMessage first, then the window itself.</summary>
+		internal void Key(Keys key, Control target = null, int message = 0x100)
 		{
 			target = target ?? Grid;
-			Message msg = System.Windows.Forms.Message.Create(target.Handle, 0x100, (IntPtr)(int)key, IntPtr.Zero);
+			Message msg = System.Windows.Forms.Message.Create(target.Handle, message, (IntPtr)(int)key, IntPtr.Zero);
 			if (!target.PreProcessMessage(ref msg))
 			{
 				typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(target, new object[] { msg });
