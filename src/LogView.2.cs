@@ -347,16 +347,16 @@ namespace BelneVel.LogView
 			// lines.
 			string printText = string.Format("Robot: {0} - Page: {1}", robName, ++pageNr);
 			SizeF measuredStringSize = ev.Graphics.MeasureString(printText,printFont);
-			// Anchors the footer to the bottom-right corner of the margin bounds. The sizes are
-			// rounded up so the rectangle never clips the measured text.
-			Rectangle r = new Rectangle((int)Math.Ceiling(ev.MarginBounds.Right - measuredStringSize.Width), (int)Math.Ceiling(ev.MarginBounds.Bottom - measuredStringSize.Height), (int)Math.Ceiling(measuredStringSize.Width), (int) Math.Ceiling(measuredStringSize.Height));			
+			// Right-aligns the footer in the bottom margin, one footer height below the margin
+			// bounds, clear of the last body line, which may reach up to one line past them. The
+			// sizes are rounded up so the rectangle never clips the measured text.
+			Rectangle r = new Rectangle((int)Math.Ceiling(ev.MarginBounds.Right - measuredStringSize.Width), (int)Math.Ceiling(ev.MarginBounds.Bottom + measuredStringSize.Height), (int)Math.Ceiling(measuredStringSize.Width), (int) Math.Ceiling(measuredStringSize.Height));			
 			ev.Graphics.DrawString(printText, printFont, Brushes.Black, (RectangleF)r);     
 			
 			// If more lines exist, print another page.
-			if (line != null)
+			if (streamToPrint.Peek() >= 0)
 			{
-				// A non-null line means the page filled before the reader reached the end of the
-				// file.
+				// The page filled before the reader reached the end of the file.
 				ev.HasMorePages = true;
 			}
 			else
@@ -382,11 +382,14 @@ namespace BelneVel.LogView
 				Margins m = new Margins(50, 50, 50, 70);
 				pd.DefaultPageSettings.Margins = m;				
 				pd.Print();  				
+				pd.Dispose();
 			}
 			finally
 			{
 				streamToPrint.Close();      
 				File.Delete(filePath);
+				if (printFont != null)
+					printFont.Dispose();
 			}
 		}    
 	}

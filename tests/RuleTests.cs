@@ -1,4 +1,8 @@
 using System;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using NUnit.Framework;
@@ -88,6 +92,51 @@ namespace BelneVel.LogView.Tests
 			}
 			data.Clear();
 			CollectionAssert.AreEqual(new int[] { 3, 5, 10, 0 }, fired);
+		}
+
+		#endregion
+
+		#region Printing
+
+		[Test]
+		public void FooterLiesBelowAFullPageOfLines()
+		{
+			string file = Path.Combine(host.Dir, "print.txt");
+			File.WriteAllLines(file, Array.ConvertAll(new int[100], i => "Entry"));
+			PrintLog printLog = new PrintLog(file, "R1");
+			BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			using (Bitmap page = new Bitmap(850, 1100))
+			using (Graphics graphics = Graphics.FromImage(page))
+			using (StreamReader reader = new StreamReader(file))
+			{
+				graphics.Clear(Color.White);
+				typeof(PrintLog).GetField("printFont", flags).SetValue(printLog, new Font(FontFamily.GenericSansSerif, 10));
+				typeof(PrintLog).GetField("streamToPrint", flags).SetValue(printLog, reader);
+				PrintPageEventArgs e = new PrintPageEventArgs(graphics, new Rectangle(50, 50, 750, 980), new Rectangle(0, 0, 850, 1100), null);
+				typeof(PrintLog).GetMethod("pd_PrintPage", flags).Invoke(printLog, new object[] { null, e });
+				Assert.IsTrue(e.HasMorePages);
+				// The body lines stand at the left margin, the footer at the right one.
+				Assert.Greater(InkRows(page, 600, 800)[0], InkRows(page, 50, 150)[1]);
+			}
+		}
+
+		/// <summary>The first and the last row with a dark pixel between the columns from and to.</summary>
+		static int[] InkRows(Bitmap page, int from, int to)
+		{
+			int[] rows = { -1, -1 };
+			for (int y = 0; y < page.Height; y++)
+			{
+				for (int x = from; x < to; x++)
+				{
+					if (page.GetPixel(x, y).GetBrightness() < 0.5f)
+					{
+						rows[0] = rows[0] < 0 ? y : rows[0];
+						rows[1] = y;
+						break;
+					}
+				}
+			}
+			return rows;
 		}
 
 		#endregion
