@@ -977,7 +977,10 @@ namespace BelneVel.LogView
                 }
 
             }
-            catch (Exception) { }
+            catch (Exception e)
+            {
+                MessageHelper.SendInfo(Messages.ErrGettingItems, new string[1] {e.Message});
+            }
 		}
 
 		string GetLogItemCategory(LogItem logItem)
@@ -1415,6 +1418,7 @@ namespace BelneVel.LogView
 				string placeHolder = string.Format(CultureInfo.InvariantCulture, "%{0}%", Constants.strInstallationDir);
 				if (exportFile.StartsWith(placeHolder))
 				{
+					key.Close();
 					key = Registry.LocalMachine.OpenSubKey(Constants.strLandaliaRegKey + Constants.strVersionRegKey);
 					string landaliaVarPath = (string)key.GetValue(Constants.strInstallationDir, @"C:\Krc");
 					exportFile = exportFile.Replace(placeHolder, landaliaVarPath);
@@ -1422,6 +1426,11 @@ namespace BelneVel.LogView
 			}
 			catch
 			{}
+			finally
+			{
+				if (key != null)
+					key.Close();
+			}
 		}
 
 		internal void SaveConfiguration()
@@ -1442,6 +1451,10 @@ namespace BelneVel.LogView
 			}
 			catch
 			{}
+			finally
+			{
+				key.Close();
+			}
 		}
 
 		private void SetDetailledDescription()
