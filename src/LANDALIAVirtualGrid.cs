@@ -44,7 +44,6 @@ namespace BelneVel.LogView
 			// Control.ModifierKeys. A character message's WParam is a character ('$' has the code
 			// of Keys.Home), so it is no key here.
 			int			keyValue	= (int)msg.WParam;
-			Keys		modifierKeys = Control.ModifierKeys;
 
 			Keys		operationKeys = msg.Msg == (int)Win32Messages.WM_KEYDOWN || msg.Msg == (int)Win32Messages.WM_SYSKEYDOWN ? (Keys)keyValue : Keys.None;
 			bool		control = (Control.ModifierKeys & Keys.Control) != 0;

@@ -351,7 +351,7 @@ namespace BelneVel.LogView
 			// bounds, clear of the last body line, which may reach up to one line past them. The
 			// sizes are rounded up so the rectangle never clips the measured text.
 			Rectangle r = new Rectangle((int)Math.Ceiling(ev.MarginBounds.Right - measuredStringSize.Width), (int)Math.Ceiling(ev.MarginBounds.Bottom + measuredStringSize.Height), (int)Math.Ceiling(measuredStringSize.Width), (int) Math.Ceiling(measuredStringSize.Height));			
-			ev.Graphics.DrawString(printText, printFont, Brushes.Black, (RectangleF)r);     
+			ev.Graphics.DrawString(printText, printFont, Brushes.Black, r);     
 			
 			// If more lines exist, print another page.
 			if (streamToPrint.Peek() >= 0)
@@ -379,8 +379,7 @@ namespace BelneVel.LogView
 				pd.PrintController = new StandardPrintController();			
 				// The bottom margin is 70, larger than the other three sides, which leaves space
 				// above the page edge where the footer is drawn.
-				Margins m = new Margins(50, 50, 50, 70);
-				pd.DefaultPageSettings.Margins = m;				
+				pd.DefaultPageSettings.Margins = new Margins(50, 50, 50, 70);				
 				pd.Print();  				
 				pd.Dispose();
 			}

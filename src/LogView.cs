@@ -227,7 +227,7 @@ namespace BelneVel.LogView
 			this.tabPageLogItems.Name = "tabPageLogItems";
 			this.tabPageLogItems.Size = new System.Drawing.Size(245, 381);
 			this.tabPageLogItems.TabIndex = 0;
-			this.tabPageLogItems.Tag = "LogViewPageLog";
+			this.tabPageLogItems.Tag = Constants.SKBPageLog;
 			this.tabPageLogItems.Text = "tabPageLogItems";
 			this.tabPageLogItems.ThemesEnabled = false;
 			// 
@@ -366,7 +366,7 @@ namespace BelneVel.LogView
 			this.tabPageFilter.Name = "tabPageFilter";
 			this.tabPageFilter.Size = new System.Drawing.Size(245, 381);
 			this.tabPageFilter.TabIndex = 1;
-			this.tabPageFilter.Tag = "LogViewPageFilter";
+			this.tabPageFilter.Tag = Constants.SKBPageFilter;
 			this.tabPageFilter.Text = "tabPageFilter";
 			this.tabPageFilter.ThemesEnabled = false;
 			// 
@@ -597,7 +597,7 @@ namespace BelneVel.LogView
                             {
                                 e.Style.BackColor = Color.LightGray;
                             }
-                            e.Style.CellValue = rowData.Number.ToString();
+                            e.Style.CellValue = rowData.Number;
                         }
                         else if (e.ColIndex == 3)
                         {
@@ -625,7 +625,7 @@ namespace BelneVel.LogView
 			}
             else
             {
-                sbPanelNrOfItems.Text = krcModel.Language.GetLanguageString(Constants.ModuleName,((DBKeys)DBKeys.ItemCount).ToString(), indexOfCurrentItemToBeInstertedInList.ToString());
+                sbPanelNrOfItems.Text = krcModel.Language.GetLanguageString(Constants.ModuleName,DBKeys.ItemCount.ToString(), indexOfCurrentItemToBeInstertedInList.ToString());
                 statusBarTabPageLogItems.Update();
                 gridControlLogView.Refresh();
                 if (!firstElementSelected && logViewData.Count > 0)
@@ -817,10 +817,10 @@ namespace BelneVel.LogView
 				msgData = MessageHelper.SendState(Messages.StartLogExport);
 			}
 
-			ExportingDelegate exId = new ExportingDelegate(ExportLogToFile);
+			ExportingDelegate exportDelegate = new ExportingDelegate(ExportLogToFile);
 			// The export runs on a thread-pool thread. LogExportCb receives the print flag through
 			// AsyncState.
-			exId.BeginInvoke(fileName, applyFilterWhenExport, new AsyncCallback(LogExportCb), print);
+			exportDelegate.BeginInvoke(fileName, applyFilterWhenExport, new AsyncCallback(LogExportCb), print);
 		}
 
 		private void LogExportCb(IAsyncResult ar)
@@ -829,18 +829,18 @@ namespace BelneVel.LogView
 			try
 			{
 				AsyncResult async = (AsyncResult)ar;
-				ExportingDelegate exId = (ExportingDelegate)async.AsyncDelegate;
+				ExportingDelegate exportDelegate = (ExportingDelegate)async.AsyncDelegate;
 				// EndInvoke rethrows any exception from ExportLogToFile, which routes it to the
 				// catch below.
-				exId.EndInvoke(async);
+				exportDelegate.EndInvoke(async);
 				if (!print) 
 				{
 					MessageHelper.SendInfo(Messages.OkLogExport, new string[1] { this.exportFile });
 				}
 				else
 				{
-					PrintLog print1 = new PrintLog(tempFileName, Environment.MachineName);
-					print1.Print();
+					PrintLog printLog = new PrintLog(tempFileName, Environment.MachineName);
+					printLog.Print();
 				}
 			}
 			catch (Exception)
@@ -902,8 +902,8 @@ namespace BelneVel.LogView
 		private void StartAddItemsToGrid(IEnumerator logItemsEnumerator)
 		{
 			running = true;
-			AddItemsDelegate aiId = new AddItemsDelegate(AddItemsToList);
-			aiId.BeginInvoke(logItemsEnumerator, new AsyncCallback(AllItemsAdded), null);
+			AddItemsDelegate addItemsDelegate = new AddItemsDelegate(AddItemsToList);
+			addItemsDelegate.BeginInvoke(logItemsEnumerator, new AsyncCallback(AllItemsAdded), null);
 		}
 
 		private void AllItemsAdded(IAsyncResult ar)
@@ -947,7 +947,7 @@ namespace BelneVel.LogView
                 textBoxDetailledDescription.Text = String.Empty;
                 totalNrOfItemsMatchingTheFilter = 0;
                 indexOfCurrentItemToBeInstertedInList = 0;
-                sbPanelNrOfItems.Text = krcModel.Language.GetLanguageString(Constants.ModuleName, ((DBKeys)DBKeys.ItemCount).ToString(), indexOfCurrentItemToBeInstertedInList.ToString());
+                sbPanelNrOfItems.Text = krcModel.Language.GetLanguageString(Constants.ModuleName, DBKeys.ItemCount.ToString(), indexOfCurrentItemToBeInstertedInList.ToString());
                 statusBarTabPageLogItems.Refresh();
                 tabControl.SelectedTab = tabPageLogItems;
                 tabControl.Update();
@@ -1076,21 +1076,20 @@ namespace BelneVel.LogView
 				streamWriter.WriteLine(krcModel.Language.GetLanguageString(Constants.ModuleName, DBKeys.ItemCount.ToString(), max.ToString()));
 				streamWriter.WriteLine(string.Empty);
 
-				// first becomes true once the overrun banner has been written, so the banner
-				// appears only before the first entry after an overrun.
-				bool first = false;
+				// The overrun banner is written only once, before the first entry after an overrun.
+				bool overrunBannerWritten = false;
 				
 				string categoryString = String.Empty;
 				string typeString = String.Empty;
 				foreach (LogItem logItem in eventLogReader.Entries)
 				{
-					if (logItem.AfterBufferOverrun && !first)
+					if (logItem.AfterBufferOverrun && !overrunBannerWritten)
 					{
 						streamWriter.WriteLine("============================================================================");
 						streamWriter.WriteLine(string.Format(CultureInfo.InvariantCulture, "   {0}", GetTranslation(DBKeys.BufferOverrunMessage)));
 						streamWriter.WriteLine("============================================================================");
 						streamWriter.WriteLine(string.Empty);
-						first = true;
+						overrunBannerWritten = true;
 					}
 					categoryString = GetLogItemCategory(logItem);
 					typeString = GetLogItemClassType(logItem);
@@ -1206,7 +1205,6 @@ namespace BelneVel.LogView
 				switch (logItem.Type)
 				{
 					case LogType.Information:
-						idx = idx;
 						break;
 					case LogType.Error:
 						++idx;
@@ -1311,10 +1309,10 @@ namespace BelneVel.LogView
 			node.Tag = (int)LogType.Information;
 			rootLogTypes.Nodes.Add(node);
 			node = new TreeNode(DBKeys.FilterWarning.ToString(), 7, 7);
-			node.Tag = 2;
+			node.Tag = (int)LogType.Warning;
 			rootLogTypes.Nodes.Add(node);
 			node = new TreeNode(DBKeys.FilterError.ToString(), 8, 8);
-			node.Tag = 4;
+			node.Tag = (int)LogType.Error;
 			rootLogTypes.Nodes.Add(node);
 
 			rootAll.Nodes.AddRange (new TreeNode[]{rootLogCategories, rootLogTypes});
@@ -1647,10 +1645,8 @@ namespace BelneVel.LogView
 		
 		private void gridControl_OnControlTabPressed(object sender, EventArgs e)
 		{
-			int tabIndex = tabControl.SelectedIndex;
 			// There are only two tabs, so this toggles between them: 0 goes to 1 and 1 goes to 0.
-			int newIndex = (tabIndex + 1) % 2;
-			tabControl.SelectedIndex = newIndex;
+			tabControl.SelectedIndex = (tabControl.SelectedIndex + 1) % 2;
 		}
 
 
